@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// None comes first, so a new or unset value is None.
+/// </summary>
+[System.Serializable]
+public enum BorderType { None, Input, Output };
