@@ -62,6 +62,9 @@ public class VideoAddScript : MonoBehaviour
     {
         _.messagePopupInstance.MsgType = InfoMsgType.ThxSurvey;
         _.messagePopupInstance.Activate();
+        // The video earns the same 20 seconds as the no-ads grant, and the round goes on.
+        _.timerInstance.timerStopped = false;
+        _.timerInstance.IncraseTimer(20);
         Deactivate();
 
     }
