@@ -126,7 +126,7 @@ public class PlayerPref : MonoBehaviour
                 _.serverInstance.SendToServer(ServerFunctions.CheckVerificationCode, TournamentCode);
             }
 
-            if(!TournamentScore.isUploaded && !string.IsNullOrEmpty(Username) && Score.Score > 0)
+            if(!TournamentScore.isUploaded && !string.IsNullOrEmpty(Username) && TournamentScore.Score > 0)
             {
                 string tourn;
                 // A tournament id of 0 is sent as an empty string, the same value the plain
