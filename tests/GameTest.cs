@@ -59,7 +59,7 @@ public abstract class GameTest : IDisposable
 
     protected OutputScript Marker(string name) => scene.Pipes.PlayArea.transform.Find(name).GetComponent<OutputScript>();
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Engine.NewScene();
         File.Delete(prefs);
