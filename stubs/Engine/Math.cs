@@ -30,7 +30,6 @@ namespace UnityEngine
             t = Math.Clamp(t, 0, 1);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-        public override string ToString() => $"({x:0.#}, {y:0.#}, {z:0.#})";
     }
 
     public struct Quaternion
