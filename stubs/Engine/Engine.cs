@@ -167,13 +167,12 @@ namespace UnityEngine
 
         internal static void ActiveChanged(GameObject go, bool active)
         {
-            IEnumerable<GameObject> hierarchy = go.Hierarchy(false);
             if (active)
             {
-                if (loaded) foreach (GameObject g in hierarchy) foreach (Component c in g.components.ToList()) Wake(c);
+                WakeHierarchy(go);
                 return;
             }
-            HashSet<GameObject> off = new HashSet<GameObject>(hierarchy);
+            HashSet<GameObject> off = new HashSet<GameObject>(go.Hierarchy(false));
             foreach (Routine r in routines.Where(r => off.Contains(r.owner.gameObject))) r.done = true;
             foreach (GameObject g in off) foreach (Animator a in g.components.OfType<Animator>()) a.ResetParameters();
         }
@@ -203,17 +202,13 @@ namespace UnityEngine
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component from && !(from is Transform))
                     CopyFields(from, (Component)pair.Value, map);
-            if (loaded)
-                foreach (GameObject g in root.Hierarchy(false)) foreach (Component c in g.components.ToList()) Wake(c);
+            WakeHierarchy(root);
             return root;
         }
 
         static GameObject CopyObjects(GameObject original, Transform parent, Dictionary<Object, Object> map)
         {
-            bool wasLoaded = loaded;
-            loaded = false;
             GameObject copy = new GameObject(original.name) { active = original.active };
-            loaded = wasLoaded;
             map[original] = copy;
             map[original.transform] = copy.transform;
             RectTransform from = (RectTransform)original.transform, to = (RectTransform)copy.transform;
@@ -258,6 +253,12 @@ namespace UnityEngine
                 b.awoken = true;
                 Call(b, "Awake");
             }
+        }
+
+        // After the scene has loaded, an object that is switched on or made wakes its components.
+        static void WakeHierarchy(GameObject go)
+        {
+            if (loaded) foreach (GameObject g in go.Hierarchy(false)) foreach (Component c in g.components.ToList()) Wake(c);
         }
 
         static void RunStarts()
