@@ -58,6 +58,11 @@ public class VideoAddScript : MonoBehaviour
         Deactivate();
     }
 
+    void OnDestroy()
+    {
+        Chartboost.didCompleteRewardedVideo -= didCompleteRewardedVideo;
+    }
+
     void didCompleteRewardedVideo(CBLocation location, int reward)
     {
         _.messagePopupInstance.MsgType = InfoMsgType.ThxSurvey;

@@ -148,6 +148,9 @@ public class GameTests : GameTest
     public void ExtraTime_GivesTwentySecondsOnceARound(bool noAds)
     {
         MivatroSettings.NoAds = noAds;
+        // A scene loaded and left before this one leaves no video handler behind.
+        Launch();
+        Engine.NewScene();
         Launch(setup: Short);
         Do("play");
         WaitFor(() => scene.VideoAdd.gameObject.activeSelf);

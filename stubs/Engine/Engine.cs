@@ -339,6 +339,7 @@ namespace UnityEngine
                 g.destroyed = true;
                 foreach (Component c in g.components)
                 {
+                    if (c is Behaviour b && b.awoken && !b.destroyed) Call(b, "OnDestroy");
                     c.destroyed = true;
                     components.Remove(c);
                 }

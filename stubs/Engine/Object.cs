@@ -59,6 +59,8 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            // As in Unity, a destroyed object can't be used.
+            if (destroyed) throw new InvalidOperationException("The object of type GameObject has been destroyed");
             if (active == value) return;
             active = value;
             Engine.ActiveChanged(this, value);
