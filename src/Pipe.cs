@@ -142,10 +142,12 @@ public class Pipe : MonoBehaviour, IPointerDownHandler
             //vodoravni prvi red
             if (y == 1)
             {
-                // Bottom-row tiles never keep left or right borders, and this also arms the
-                // rockfall check below.
+                // Bottom-row tiles never keep or connect left or right borders, and this also arms
+                // the rockfall check below.
                 BorderTypes[1] = BorderType.None;
                 BorderTypes[3] = BorderType.None;
+                outputsForSetOutput.Remove(PositionScreen.Left);
+                outputsForSetOutput.Remove(PositionScreen.Right);
                 imaDodatneBlokade = true;
             }
 
@@ -168,7 +170,6 @@ public class Pipe : MonoBehaviour, IPointerDownHandler
                     BorderTypes[0] = BorderType.None;
               
                     outputsForSetOutput.Remove(PositionScreen.Top);
-                    imaDodatneBlokade = true;
                     continue;
                 }
                 if (blokada.Column != null && blokada.Column == x && blokada.Row != null && blokada.Row == y)
