@@ -28,7 +28,7 @@ namespace UnityEngine
         static List<Routine> routines = new List<Routine>();
         static List<(MonoBehaviour target, string method, double at)> invokes = new List<(MonoBehaviour, string, double)>();
         static List<Action> later = new List<Action>();
-        static HashSet<Object> toDestroy = new HashSet<Object>();
+        static HashSet<GameObject> toDestroy = new HashSet<GameObject>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static Stopwatch clock = new Stopwatch();
         static double lastFrame;
@@ -97,19 +97,10 @@ namespace UnityEngine
             foreach (Animator animator in components.OfType<Animator>().ToList())
                 if (!animator.destroyed && animator.isActiveAndEnabled) animator.Tick(Time.deltaTime);
 
-            foreach (Object o in toDestroy.ToList())
+            foreach (GameObject go in toDestroy.ToList())
             {
-                if (o is GameObject go)
-                {
-                    go.transform.SetParent(null, false);
-                    MarkDestroyed(go);
-                }
-                else if (o is Component c)
-                {
-                    c.destroyed = true;
-                    c.gameObject.components.Remove(c);
-                    components.Remove(c);
-                }
+                go.transform.SetParent(null, false);
+                MarkDestroyed(go);
             }
             toDestroy.Clear();
         }
@@ -160,7 +151,7 @@ namespace UnityEngine
         internal static Object Find(Type type) =>
             components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c) && c.gameObject.inScene && c.gameObject.activeInHierarchy);
 
-        internal static void Destroy(Object obj)
+        internal static void Destroy(GameObject obj)
         {
             if (obj) toDestroy.Add(obj);
         }

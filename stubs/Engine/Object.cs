@@ -26,7 +26,7 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
 
         public static Object FindObjectOfType(Type type) => Engine.Find(type);
-        public static void Destroy(Object obj) => Engine.Destroy(obj);
+        public static void Destroy(GameObject obj) => Engine.Destroy(obj);
         public static GameObject Instantiate(GameObject original) => Engine.Clone(original);
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
