@@ -293,11 +293,11 @@ public class Pipe : MonoBehaviour, IPointerDownHandler
             if (_.playerPrefInstance.isTutorial.sbool==true && x == 3 && y==4)
             {
                 this.isBlocked = true;
-                Pipe y = _.pipeManagerInstance.AllPipes.FirstOrDefault(a => a.x == 2 && a.y == 6);
-                y.isBlocked = false;
-                var part = _.gamePanelInstance.GetComponentInChildren<TutorialHighlightScript>();
-                part.DeactivateMessage();
-                part.moveHand(new Vector3(-130, 460, 0));
+                Pipe nextPipe = _.pipeManagerInstance.AllPipes.FirstOrDefault(a => a.x == 2 && a.y == 6);
+                nextPipe.isBlocked = false;
+                var tutorialHighlight = _.gamePanelInstance.GetComponentInChildren<TutorialHighlightScript>();
+                tutorialHighlight.DeactivateMessage();
+                tutorialHighlight.moveHand(new Vector3(-130, 460, 0));
 
                
             }
@@ -309,8 +309,8 @@ public class Pipe : MonoBehaviour, IPointerDownHandler
                 {
                     p.isBlocked = false;
                 }
-                TutorialHighlightScript part = _.gamePanelInstance.GetComponentInChildren<TutorialHighlightScript>();
-                part.Deactivate();
+                TutorialHighlightScript tutorialHighlight = _.gamePanelInstance.GetComponentInChildren<TutorialHighlightScript>();
+                tutorialHighlight.Deactivate();
                 _.timerInstance.CountdownTimerStart();
                 _.playerPrefInstance.isTutorial.sbool = false;
 
