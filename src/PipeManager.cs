@@ -84,7 +84,7 @@ public class PipeManager : MonoBehaviour
         var width = Screen.width;
         var height = Screen.height;
         // android phone, not tablet
-        float ratio = (float)height / (float)width;
+        float ratio = (float)height / width;
         // Height over width below 1.5 selects the wider screen layout for the timer.
         if (ratio < 1.5f)
         {
@@ -367,8 +367,8 @@ public class PipeManager : MonoBehaviour
             newPipe = PipePrefabs.Select(a => a.GetComponent<Pipe>()).FirstOrDefault(a => a.Type == PipeType.PipeI).gameObject;
             return newPipe;
         }
-        bool searching = false;
-        while (!searching)
+        bool found = false;
+        while (!found)
         {
             int maxCount = 0;
             int actualCount = 0;
@@ -390,7 +390,7 @@ public class PipeManager : MonoBehaviour
                     );
                     if (actualCount + 1 <= maxCount)
                     {
-                        searching = true;
+                        found = true;
                     }
                     break;
                 case PipeType.PipeV:
@@ -404,7 +404,7 @@ public class PipeManager : MonoBehaviour
                     );
                     if (actualCount + 1 <= maxCount)
                     {
-                        searching = true;
+                        found = true;
                     }
                     break;
                 case PipeType.PipeT:
@@ -418,7 +418,7 @@ public class PipeManager : MonoBehaviour
                     );
                     if (actualCount + 1 <= maxCount)
                     {
-                        searching = true;
+                        found = true;
                     }
                     break;
                 case PipeType.PipeX:
@@ -432,7 +432,7 @@ public class PipeManager : MonoBehaviour
                     );
                     if (actualCount + 1 <= maxCount)
                     {
-                        searching = true;
+                        found = true;
                     }
                     break;
                 case PipeType.PipeII:
@@ -519,18 +519,18 @@ public class PipeManager : MonoBehaviour
         pipe.SetInputAndOutput();
 
         // random rotation it is if tutorial is not starting or it has started but we are out of the tutorial
-        var randomRotation = PipeRotation.Rotate0;
+        PipeRotation rotation;
         // The scripted rotation is used only while the tutorial layout is being built, because
         // GenerirajZaPocetak clears tutorialOnlyOnce afterwards. Later pipes get random rotations.
         if (_.playerPrefInstance.isTutorial.sbool && _.playerPrefInstance.tutorialOnlyOnce)
         {
-            randomRotation = rotationInput;
+            rotation = rotationInput;
         }
         else
         {
-            randomRotation = GetRandomRotation();
+            rotation = GetRandomRotation();
         }
-        switch (randomRotation)
+        switch (rotation)
         {
             case PipeRotation.Rotate0:
                 go.transform.rotation = UnityEngine.Quaternion.Euler(0, 0, 0);
@@ -565,7 +565,7 @@ public class PipeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// TraziPuteve starts from every top-row pipe (y == 1) that has an Input border, keeps each
+    /// TraziPuteve starts from every bottom-row pipe (y == 1) that has an Input border, keeps each
     /// chain that reaches an Output, and merges the kept chains into UkupniPut without duplicates.
     /// If any chain is found it scores it, starts the vanish animation, destroys a minion and
     /// records the chain length; otherwise it enables searching again.
@@ -585,8 +585,8 @@ public class PipeManager : MonoBehaviour
                 foreach (var pipe in AllPipes)
                 {
                     //resetiranje transaparencije svih cijevi
-                    Image destinationObject = pipe.gameObject.transform.GetComponent<Image>();
-                    PipeType pt = pipe.gameObject.GetComponent<Pipe>().Type;
+                    Image destinationObject = pipe.GetComponent<Image>();
+                    PipeType pt = pipe.Type;
                     string altResType = "Paths/path_";
                     switch (pt)
                     {
@@ -631,8 +631,8 @@ public class PipeManager : MonoBehaviour
                         foreach (var pipe in PrivremeniPut)
                         {
                             //obojavanje sat+
-                            Image destinationObject = pipe.gameObject.transform.GetComponent<Image>();
-                            PipeType pt = pipe.gameObject.GetComponent<Pipe>().Type;
+                            Image destinationObject = pipe.GetComponent<Image>();
+                            PipeType pt = pipe.Type;
                             string altResType = "Paths/path_";
                             switch (pt)
                             {
@@ -675,7 +675,7 @@ public class PipeManager : MonoBehaviour
                 {
                     // da se ne postavi novi u spriteu
                     string msgText = String.Empty;
-                    bool bNotDivisible = false;
+                    bool rowUnlocked = false;
                     int numOfPipesInPath = UkupniPut.Count;
                     // Tiers depend only on chain length: from wonderful up to below mindblowing
                     // gives 1.5x, from mindblowing up to below legendary gives 2x, from legendary
@@ -684,24 +684,24 @@ public class PipeManager : MonoBehaviour
                     if (numOfPipesInPath >= _.settingsInstance.wonderful && numOfPipesInPath < _.settingsInstance.mindblowing)
                     {
                         msgText = "1wonderful";
-                        bNotDivisible = _.pointsInstance.SetPoint(UkupniPut.Count,1.5f);
+                        rowUnlocked = _.pointsInstance.SetPoint(UkupniPut.Count,1.5f);
                     }
                     else if (numOfPipesInPath >= _.settingsInstance.mindblowing && numOfPipesInPath < _.settingsInstance.legendary)
                     {
                         msgText = "2mind_blowing";
-                        bNotDivisible = _.pointsInstance.SetPoint(UkupniPut.Count, 2f);
+                        rowUnlocked = _.pointsInstance.SetPoint(UkupniPut.Count, 2f);
                     }
                     else if (numOfPipesInPath >= _.settingsInstance.legendary)
                     {
                         msgText = "3legendary";
-                        bNotDivisible = _.pointsInstance.SetPoint(UkupniPut.Count, 2.5f);
+                        rowUnlocked = _.pointsInstance.SetPoint(UkupniPut.Count, 2.5f);
                     }
                     else
                     {
-                        bNotDivisible = _.pointsInstance.SetPoint(UkupniPut.Count, 1);
+                        rowUnlocked = _.pointsInstance.SetPoint(UkupniPut.Count, 1);
                     }
                     // The tier message is shown only when SetPoint returns false.
-                    if (!bNotDivisible && !string.IsNullOrEmpty(msgText))
+                    if (!rowUnlocked && !string.IsNullOrEmpty(msgText))
                     {
                         _.pointsInstance.StartPointsMsg(msgText);
                     }
@@ -711,9 +711,6 @@ public class PipeManager : MonoBehaviour
                     string preFix = "I" + _.settingsInstance.percentagePipeI + "V" + _.settingsInstance.percentagePipeV + "T" +
                         _.settingsInstance.percentagePipeT + "X" + _.settingsInstance.percentagePipeX;
                     SpojeniPuteviStatsObj statsTemp = null;
-                    var firstPipe = UkupniPut[0];
-                    var roadToRemove = this.PlayArea.transform.Find("Road" + firstPipe.x);
-                    int firstPipeRow = UkupniPut[0].x;
                     // DestroyTilesAnimation walks UkupniPut across several frames, so UkupniPut
                     // must not be replaced until it has gone through the whole list.
                     StartCoroutine(DestroyTilesAnimation());
@@ -738,7 +735,7 @@ public class PipeManager : MonoBehaviour
                         // if contains pipe count -- add it to existing, else create new pipe count
                         if (statsTemp.SpojeniPutevi.Select(a => a.Key).Contains(UkupniPut.Count))
                         {
-                            statsTemp.SpojeniPutevi.FirstOrDefault(a => a.Key == UkupniPut.Count).Value = statsTemp.SpojeniPutevi.FirstOrDefault(a => a.Key == UkupniPut.Count).Value + 1;
+                            statsTemp.SpojeniPutevi.FirstOrDefault(a => a.Key == UkupniPut.Count).Value++;
                         }
                         else
                         {
@@ -753,23 +750,11 @@ public class PipeManager : MonoBehaviour
                     {
                         // If in database does not exist dictionary with some key - add with value of 0, set that for the specific key makes 1
                         statsTemp = new SpojeniPuteviStatsObj();
-                        statsTemp.SpojeniPutevi = new List<Dict>();
                         // A new table has keys 2 through 42 only. If a chain length is outside
                         // that range, FirstOrDefault returns null, assigning Value throws, and the
                         // catch below logs the message.
-                        for (int i = 2; i < 43; i++)
-                        {
-                            statsTemp.SpojeniPutevi.Add(new Dict
-                            {
-                                Key = i,
-                                Value = 0
-                            });
-                        }
+                        statsTemp.SpojeniPutevi = _.playerPrefInstance.SpojeniPuteviList();
                         statsTemp.SpojeniPutevi.FirstOrDefault(a => a.Key == UkupniPut.Count).Value = 1;
-                        if (_.playerPrefInstance.SpojeniPuteviStats == null)
-                        {
-                            _.playerPrefInstance.SpojeniPuteviStats = new SpojeniPuteviStatsObj();
-                        }
                         _.playerPrefInstance.SpojeniPuteviStats = statsTemp;
                     }
                 }
@@ -804,8 +789,8 @@ public class PipeManager : MonoBehaviour
             int newRow = _.settingsInstance.Rows + 1;
             for (int row = 1; row <= _.settingsInstance.Rows; row++)
             {
-                Pipe pipes = AllPipes.FirstOrDefault(a => a.x == column && a.y == row);
-                if (!pipes)
+                Pipe pipe = AllPipes.FirstOrDefault(a => a.x == column && a.y == row);
+                if (!pipe)
                 {
                     int count = 0;
                     Pipe nextPipe = null;
@@ -865,8 +850,8 @@ public class PipeManager : MonoBehaviour
     {
         while (true)
         {
-            var list1 = PrivremeniPut.Where(a => (a.brojSpojenihSusjeda == 1 || a.brojSpojenihSusjeda == 0) && ((!a.BorderTypes.Contains(BorderType.Input) && !a.BorderTypes.Contains(BorderType.Output)) || (a.BorderTypes.Contains(BorderType.Input) && !a.BorderTypes.Contains(BorderType.Output)))).ToList();
-            if (list1 == null || list1.Count == 0)
+            var deadEnds = PrivremeniPut.Where(a => (a.brojSpojenihSusjeda == 1 || a.brojSpojenihSusjeda == 0) && ((!a.BorderTypes.Contains(BorderType.Input) && !a.BorderTypes.Contains(BorderType.Output)) || (a.BorderTypes.Contains(BorderType.Input) && !a.BorderTypes.Contains(BorderType.Output)))).ToList();
+            if (deadEnds == null || deadEnds.Count == 0)
             {
                 if (PrivremeniPut.Count == 1 && PrivremeniPut.FirstOrDefault().BorderTypes.Contains(BorderType.Input) && PrivremeniPut.FirstOrDefault().BorderTypes.Contains(BorderType.Output))
                 {
@@ -879,7 +864,7 @@ public class PipeManager : MonoBehaviour
                 }
                 break;
             }
-            foreach (var item in list1)
+            foreach (var item in deadEnds)
             {
                 var susjedId = item.SpojeniSusjedi.FirstOrDefault();
                 var susjedpipe = AllPipes.FirstOrDefault(a => a.Id == susjedId);
@@ -904,13 +889,12 @@ public class PipeManager : MonoBehaviour
         // that runs in the meantime sees the tile in its new cell.
         pipe.x = endPositionColumn;
         pipe.y = endPositionRow;
-        int endPositionRowTemp = endPositionRow;
-        endPositionRowTemp--;
+        endPositionRow--;
         endPositionColumn--;
         Vector2 startPosition = go.GetComponent<RectTransform>().anchoredPosition;
         // A tile's resting position is BottomLeft plus its zero-based cell times PipeSize; column
         // 3, row 2 (one-based) gives 95 + 2*190 = 475 by 95 + 1*190 = 285.
-        Vector2 endPosition = BottomLeft + new Vector2(endPositionColumn * PipeSize.x, endPositionRowTemp * PipeSize.y);
+        Vector2 endPosition = BottomLeft + new Vector2(endPositionColumn * PipeSize.x, endPositionRow * PipeSize.y);
 
         //move speed
         float speed = 0.3f;
@@ -949,7 +933,7 @@ public class PipeManager : MonoBehaviour
                 case 1:
                     if (pipe.y < _.settingsInstance.Rows)
                     {
-                        // look for pipe that is below it and its neighbouring list contains 3 
+                        // look for pipe that is above it and its neighbouring list contains 3 
                         nextPipe = AllPipes.FirstOrDefault(a => a.x == pipe.x && a.y == pipe.y + 1 && a.MatchBorders[0].List.Contains(3));
                     }
 
@@ -965,7 +949,7 @@ public class PipeManager : MonoBehaviour
                 case 3:
                     if (pipe.y > 1)
                     {
-                        // look for pipe that is above it and its neighbouring list contains 1 
+                        // look for pipe that is below it and its neighbouring list contains 1 
                         nextPipe = AllPipes.FirstOrDefault(a => a.x == pipe.x && a.y == pipe.y - 1 && a.MatchBorders[0].List.Contains(1));
                     }
 
@@ -997,9 +981,8 @@ public class PipeManager : MonoBehaviour
 
     public void SpawnMinion(PositionScreen spawnPlace)
     {
-        GameObject minion = null;
         minionNumber++;
-        minion = Instantiate(_.minionPrefab);
+        GameObject minion = Instantiate(_.minionPrefab);
         minion.name = "Minion" + minionNumber;
         minion.transform.SetParent(PlayArea.transform, false);
         minion.GetComponent<Minion>().spawnPosition = spawnPlace;
@@ -1045,9 +1028,9 @@ public class PipeManager : MonoBehaviour
     {
         if (minion != null)
         {
-            GameObject gob = Instantiate(explosionPrefab);
-            gob.transform.SetParent(PlayArea.transform, false);
-            gob.transform.position = new Vector3(minion.transform.position.x, minion.transform.position.y, -1);
+            GameObject explosion = Instantiate(explosionPrefab);
+            explosion.transform.SetParent(PlayArea.transform, false);
+            explosion.transform.position = new Vector3(minion.transform.position.x, minion.transform.position.y, -1);
             Destroy(minion);
             Minions.Remove(minion);
             var SpawnPlace = (PositionScreen)UnityEngine.Random.Range(1, 3);
