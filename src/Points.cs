@@ -77,26 +77,19 @@ public class Points : MonoBehaviour
         Text t = gameObject.GetComponent<Text>();
         t.text = Point.ToString();
 
-        GameObject msg = Instantiate(PointsPrefab) as GameObject;
+        GameObject msg = Instantiate(PointsPrefab);
 
         // The pop-up is parented with worldPositionStays false so its anchored position is
         // measured in the score text's parent.
         msg.transform.SetParent(this.transform.parent, false);
 
-        var tempVec = msg.GetComponent<RectTransform>().anchoredPosition;
-        var temp = msg.transform.rotation;
-        msg.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
-
         // Each pop-up is placed at a random horizontal offset between -50 and 49, at height 59,
         // and tilted up to 12 degrees either way so that successive pop-ups do not overlap.
-        int xrot = UnityEngine.Random.Range(-50, 50);
+        int xOffset = UnityEngine.Random.Range(-50, 50);
         float zrot = UnityEngine.Random.Range(-12f, 12f);
-        Vector2 tempVect = new Vector2(xrot, 59);
 
-        temp = Quaternion.Euler(0, 0, zrot);
-
-        msg.GetComponent<RectTransform>().anchoredPosition = tempVect;
-        msg.transform.rotation = temp;
+        msg.GetComponent<RectTransform>().anchoredPosition = new Vector2(xOffset, 59);
+        msg.transform.rotation = Quaternion.Euler(0, 0, zrot);
         msg.GetComponentInChildren<Text>().text = "+" + points.ToString();
 
 

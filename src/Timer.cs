@@ -206,31 +206,26 @@ public class Timer : MonoBehaviour
 
         yield return new WaitForSeconds(0f);
 
-        int floatingTextPoints = time;
-
         GameObject floatingTextObject = Instantiate(PointsPrefab);
         float barFillAmountCurrentPosition = timeBarObject.GetComponent<Image>().fillAmount;
 
         floatingTextObject.transform.SetParent(timeBarObject.transform, false);
         floatingTextObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 55);
         Vector2 floatingTextObjectAnchored = floatingTextObject.GetComponent<RectTransform>().anchoredPosition;
-        Vector3 timerbarObjectPosition = timeBarObject.transform.position;
         // Puts the text at the fill edge, measured from the bar centre. With width 400 and fill
         // 0.75: -200 + 300 = 100.
         float tempPositionX = -timeBarObject.GetComponent<RectTransform>().rect.width * 0.5f + timeBarObject.GetComponent<RectTransform>().rect.width * barFillAmountCurrentPosition;
-        Quaternion floatingTextRotation = floatingTextObject.transform.rotation;
 
         // The integer Range excludes the upper bound, giving -5 to 4.
         int randomPositionX = UnityEngine.Random.Range(-5, 5);
         float randomRotationZ = UnityEngine.Random.Range(-12f, 12f);
 
         Vector2 newFloatingTextPosition = new Vector2(tempPositionX + randomPositionX, floatingTextObjectAnchored.y);
-        floatingTextRotation = Quaternion.Euler(0, 0, randomRotationZ);
 
         floatingTextObject.GetComponent<RectTransform>().anchoredPosition = newFloatingTextPosition;
-        floatingTextObject.transform.rotation = floatingTextRotation;
+        floatingTextObject.transform.rotation = Quaternion.Euler(0, 0, randomRotationZ);
 
-        floatingTextObject.GetComponentInChildren<Text>().text = "+" + floatingTextPoints.ToString();
+        floatingTextObject.GetComponentInChildren<Text>().text = "+" + time.ToString();
         floatingTextObject.GetComponentInChildren<Text>().color = new Color(0.43529422f, 0.866666675f, 0.0196078438f);
     }
 
