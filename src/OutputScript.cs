@@ -103,8 +103,7 @@ public class OutputScript : MonoBehaviour
     /// </summary>
     public void MovePath(PositionScreen moveTo)
     {
-        Vector2 position;
-        position = gameObject.GetComponent<RectTransform>().anchoredPosition;
+        Vector2 position = gameObject.GetComponent<RectTransform>().anchoredPosition;
         if (borderType == BorderType.Output)
         {
             switch (moveTo)
@@ -151,7 +150,7 @@ public class OutputScript : MonoBehaviour
     {
         if (pathType == OutputType.Road)
         {
-            gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(startPosition.x, startPosition.y);
+            gameObject.GetComponent<RectTransform>().anchoredPosition = startPosition;
         }
         if(borderType == BorderType.Input)
         {
@@ -206,7 +205,6 @@ public class OutputScript : MonoBehaviour
 
     public void SetPath()
     {
-        gameObject.GetComponent<Image>().sprite = Resources.Load<Sprite>("tileblock");
         // Road must be set before ResetPath, which only restores the position of road markers.
         pathType = OutputType.Road;
         gameObject.GetComponent<Image>().sprite = Resources.Load<Sprite>(startPathName);

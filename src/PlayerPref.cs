@@ -66,7 +66,7 @@ public class PlayerPref : MonoBehaviour
         _ = GlobalInstance.Instance();
         // Falls back to a fixed id when the device reports an empty identifier, so UUID is never
         // empty.
-        UUID = string.IsNullOrEmpty(SystemInfo.deviceUniqueIdentifier.ToString()) ? "123" : SystemInfo.deviceUniqueIdentifier.ToString();
+        UUID = string.IsNullOrEmpty(SystemInfo.deviceUniqueIdentifier) ? "123" : SystemInfo.deviceUniqueIdentifier;
         // Tutorial2 must load before Version5. That sets isTutorialSet and isTutorial, so if
         // Version5 wipes storage, reloading Tutorial2 re-saves the in-memory tutorial state
         // instead of resetting it to true.
@@ -131,7 +131,7 @@ public class PlayerPref : MonoBehaviour
                 string tourn;
                 // A tournament id of 0 is sent as an empty string, the same value the plain
                 // high-score upload below passes for its tournament id.
-                if (TournamentScore.TournamentId.ToString() == "0")
+                if (TournamentScore.TournamentId == 0)
                 {
                     tourn = string.Empty;
                 }else
@@ -299,9 +299,7 @@ public class PlayerPref : MonoBehaviour
                     // SpojeniPutevi and 1 to 6 for Lvl.
                     SpojeniPuteviStats = new SpojeniPuteviStatsObj();
                     SpojeniPuteviStats.isUploaded = true;
-                    SpojeniPuteviStats.SpojeniPutevi = new List<Dict>();
                     SpojeniPuteviStats.SpojeniPutevi = SpojeniPuteviList();
-                    SpojeniPuteviStats.Lvl = new List<Dict>();
                     SpojeniPuteviStats.Lvl = LevelList();
                     SpojeniPuteviStats.numberofplayedgames = 0;
                 }
