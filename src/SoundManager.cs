@@ -21,7 +21,7 @@ public class SoundManager : MonoBehaviour {
             soundManagerInstance = FindObjectOfType(typeof(SoundManager)) as SoundManager;
             if (!soundManagerInstance)
             {
-                Debug.Log("There needs to be one active Settings script on a GameObject in your scene");
+                Debug.Log("There needs to be one active SoundManager script on a GameObject in your scene");
             }
         }
         return soundManagerInstance;
