@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 and 3 to 11 from the example's start, then the rules they rest on.</summary>
+/// <summary>The game played from the example's start, then the rules it rests on.</summary>
 public class GameTests : GameTest
 {
     // Runs frames until no tile slides or vanishes and the search is armed again.

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game against an in-process game server stand-in on a free port (jobs 2, 12-15).</summary>
+/// <summary>The game against an in-process game server stand-in on a free port.</summary>
 public class ServerTests : GameTest
 {
     static readonly HttpClient http = new HttpClient();
